@@ -1,0 +1,5 @@
+public interface IHasHealth
+{
+    public void ChangeHealth(float amount, bool isDamage = true);
+    public void IsDead();
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+
+
+public enum RoomThemeName
+{
+    UNASSIGNED,
+    SORCERERS_STUDY,
+    PRISON,
+    STORAGE_ROOM,
+}

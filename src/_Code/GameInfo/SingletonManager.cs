@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public enum ManagerType
+{
+    CoinManager,
+    UIManager,
+    SceneManager,
+    EditorManager,
+}
