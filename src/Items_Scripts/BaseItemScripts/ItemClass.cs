@@ -135,7 +135,7 @@ public class ItemClass : MonoBehaviour, IInteractable
                 _errors += _itemName + ": has not been assigned: ";
             }
         }
-        if (_itemValue < 0 && _itemType == ItemInteractionType.PICK_UP) { _errors += " 'Value'"; _errorCount++; }
+        if (_itemValue < 0 && _itemType == ItemInteractionType.PICKUP) { _errors += " 'Value'"; _errorCount++; }
 
         if (_errorCount > 0) { Debug.LogError(_errors); }
     }
@@ -165,7 +165,7 @@ public class ItemClass : MonoBehaviour, IInteractable
     #region Handle Item Interactions
     public void OnInteract()
     {
-        if (_itemType == ItemInteractionType.PICK_UP)
+        if (_itemType == ItemInteractionType.PICKUP)
         {
             _UIManager.SetCrosshair();
             PlayerCoinManager.Instance.AddCoins(_itemValue);

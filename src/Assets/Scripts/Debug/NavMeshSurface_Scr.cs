@@ -1,4 +1,5 @@
 using UnityEngine.AI;
+using Unity.AI.Navigation;
 using UnityEngine;
 using System.Collections;
 

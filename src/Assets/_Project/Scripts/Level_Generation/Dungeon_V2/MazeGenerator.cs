@@ -7,7 +7,6 @@ using System;
 using System.Text;
 using UnityEngine.SceneManagement;
 using Unity.AI.Navigation;
-using Scene_Manager;
 using Debug = UnityEngine.Debug;
 
 public class MazeGenerator : MonoBehaviour
