@@ -55,13 +55,14 @@ public static class Program
         PrintScreen();
     }
 
-    /// <summary>Prints what the screen would show that changed: HUD texts, the loading screen and the pause menu.</summary>
+    /// <summary>Prints what the screen would show that changed: HUD texts and crosshair, the loading screen and the pause menu.</summary>
     private static void PrintScreen()
     {
         List<(string, string)> screen = UnityEngine.Object.FindObjectsOfType<TextMeshProUGUI>()
             .Select(text => (text.name, text.text.TrimEnd('\n').Replace("\n", " | "))).ToList();
         if (Game.LoadingScreen) screen.Add(("loading screen", Game.LoadingScreen.activeSelf ? "on" : "off"));
         if (Game.PauseScreen) screen.Add(("pause menu", Game.PauseScreen.enabled ? "on" : "off"));
+        if (Game.Crosshair) screen.Add(("crosshair", Game.Crosshair.sprite ? Game.Crosshair.sprite.name : "none"));
         foreach ((string name, string text) in screen)
         {
             if (_shown.TryGetValue(name, out string before) && before == text) continue;

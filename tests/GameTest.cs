@@ -28,6 +28,19 @@ public abstract class GameTest
         Engine.Run(190);
     }
 
+    /// <summary>Starts the game, walks back into the dungeon teleport and waits for the generation to end.</summary>
+    protected static MazeGenerator EnterDungeon(Action eachFrame = null)
+    {
+        StartGame();
+        Hold(50, KeyCode.S);
+        for (int i = 0; i < 5000 && !(Find<MazeGenerator>() && !Game.LoadingScreen.activeSelf); i++)
+        {
+            Engine.Tick();
+            eachFrame?.Invoke();
+        }
+        return Find<MazeGenerator>();
+    }
+
     protected static void Hold(int frames, params KeyCode[] keys)
     {
         for (int i = 0; i < frames; i++) Engine.Tick(keys);

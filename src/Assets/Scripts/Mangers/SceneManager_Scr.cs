@@ -304,6 +304,7 @@ public class SceneManager_Scr : MonoBehaviour
 
     public void ReturnPlayerToOverworld()
     {
+        SetLoadingScreen(true);
         ChangeLoadingScreen_CurrentPhaseInfo("Unloading dungeon");
         StartCoroutine(_ReturnPlayerToOverworld());
     }

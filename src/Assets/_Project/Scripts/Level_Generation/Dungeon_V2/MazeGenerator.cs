@@ -260,7 +260,7 @@ public class MazeGenerator : MonoBehaviour
 
         _currentDunGenPhase = CurrentDungeonGenerationPhase.GenerateMaze;
         yield return StartCoroutine(UpdateLoadingScreen_Info());
-        yield return StartCoroutine(GenerateMaze(null, _mazeGrid[0, 0]));
+        yield return StartCoroutine(GenerateMaze(null, _mazeGrid.Cast<MazeCell>().First(cell => !cell.IsVisited)));
         if (_maze_Generation_Flags_DebugOn) { Debug.Log("- Maze Created -"); }
         _mazeGeneration_InfoLog.Append($"Maze generation took {_mazeGen_Stopwatch_indervidualTimes.Elapsed.TotalSeconds:F2}.\n\n");
         _mazeGen_Stopwatch_indervidualTimes.Restart();
@@ -1345,8 +1345,8 @@ public class MazeGenerator : MonoBehaviour
         _player = GameObject.FindGameObjectWithTag("Player");
         if (_player != null)
         {
-            float randomPositionInMazeX = UnityEngine.Random.Range(1.5f, (_mazeWidth * _cellSize));
-            float randomPositionInMazeZ = UnityEngine.Random.Range(1.5f, (_mazeDepth * _cellSize));
+            float randomPositionInMazeX = UnityEngine.Random.Range(1.5f, ((_mazeWidth - 1) * _cellSize));
+            float randomPositionInMazeZ = UnityEngine.Random.Range(1.5f, ((_mazeDepth - 1) * _cellSize));
 
             CharacterController playerInternal = _player.GetComponent<CharacterController>();
             bool wasActive = playerInternal.enabled;
