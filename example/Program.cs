@@ -116,6 +116,8 @@ public static class Program
             for (int column = 0; column <= 2 * width; column++) text.Append(view[row, column]);
             text.Append('\n');
         }
-        return text.Append("P player  M mob  x dead mob  E exit  D door  C chest  $ item  . room\n").ToString();
+        text.Append("P player  M mob  x dead mob  E exit  D door  C chest  $ item  . room\n");
+        if (player) text.Append($"player at {player.transform.position}, facing {player.transform.rotation.eulerAngles.y:F0} degrees; a cell is {Game.CellSize} units\n");
+        return text.ToString();
     }
 }
