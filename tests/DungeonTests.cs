@@ -189,7 +189,7 @@ public class DungeonTests : GameTest
 
         DungeonExitInteraction exit = UnityEngine.Object.FindObjectsOfType<DungeonExitInteraction>().First();
         (int x, int z) = CellOf(exit.transform.position);
-        (Vector3 offset, float yaw) = x == 0 ? (Vector3.right, 270f) : x == Game.MazeWidth - 1 ? (Vector3.left, 90f) : z == 0 ? (Vector3.forward, 180f) : (Vector3.back, 0f);
+        (Vector3 offset, float yaw) = x == 0 ? (Vector3.right, 270f) : x == Game.MazeWidth - 1 ? (-Vector3.right, 90f) : z == 0 ? (Vector3.forward, 180f) : (-Vector3.forward, 0f);
         PlacePlayer(exit.transform.position + offset * 1.5f + Vector3.up, yaw);
         Press(KeyCode.F);
         exit.OnInteract();

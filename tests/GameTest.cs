@@ -55,6 +55,8 @@ public abstract class GameTest
 
     protected static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
+    protected static string Hud(string text) => UI_Manager.Instance.transform.Find("PlayerUI/" + text).GetComponent<TMPro.TextMeshProUGUI>().text;
+
     protected static GameObject Player => GameObject.FindGameObjectWithTag("Player");
 
     protected static T Get<T>(object target, string field)

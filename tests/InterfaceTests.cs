@@ -1,12 +1,9 @@
-using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 public class InterfaceTests : GameTest
 {
-    private static string Hud(string text) => UI_Manager.Instance.transform.Find("PlayerUI/" + text).GetComponent<TextMeshProUGUI>().text;
-
     [Fact]
     public void Job10_TheShopLevelsThePlayerWithCoins()
     {

@@ -1,5 +1,4 @@
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -7,7 +6,6 @@ public class ItemTests : GameTest
 {
     private static readonly Vector3 InFront = Game.OverworldSpawn + new Vector3(0, 0.6f, 2);
 
-    private static string Hud(string text) => UI_Manager.Instance.transform.Find("PlayerUI/" + text).GetComponent<TMPro.TextMeshProUGUI>().text;
     private static Sprite Crosshair => UI_Manager.Instance.transform.Find("PlayerUI/Crosshair").GetComponent<UnityEngine.UI.Image>().sprite;
 
     [Fact]

@@ -66,22 +66,29 @@ public class PlayerTests : GameTest
         Engine.Tick();
         Assert.False(shop.GetComponent<Outline>().enabled);
         Press(KeyCode.F);
-        Assert.Equal("", UI_Manager.Instance.transform.Find("PlayerUI/Notification").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.Equal("", Hud("Notification"));
 
         Engine.Tick(null, -54, 0);
         Engine.Tick();
         Assert.True(shop.GetComponent<Outline>().enabled);
         Press(KeyCode.F);
-        Assert.StartsWith("-> You cant level up yet!", UI_Manager.Instance.transform.Find("PlayerUI/Notification").GetComponent<TMPro.TextMeshProUGUI>().text);
+        Assert.StartsWith("-> You cant level up yet!", Hud("Notification"));
+    }
+
+    private static readonly Vector3 DoorPosition = Game.OverworldSpawn + new Vector3(-6, -1, 0);
+
+    private static GameObject StartBesideADoor(Vector3 playerOffset, float yaw)
+    {
+        StartGame();
+        GameObject door = Object.Instantiate(Game.DoorPrefab, DoorPosition, Quaternion.identity);
+        PlacePlayer(DoorPosition + playerOffset, yaw);
+        return door;
     }
 
     [Fact]
     public void Job13_FOpensTheDoorAwayFromThePlayerAndClosesIt()
     {
-        StartGame();
-        Vector3 doorPosition = Game.OverworldSpawn + new Vector3(-6, -1, 0);
-        GameObject door = Object.Instantiate(Game.DoorPrefab, doorPosition, Quaternion.identity);
-        PlacePlayer(doorPosition + new Vector3(1.5f, 1, 0), 270);
+        GameObject door = StartBesideADoor(new Vector3(1.5f, 1, 0), 270);
         Assert.True(door.GetComponent<Outline>().enabled);
 
         Press(KeyCode.F);
@@ -91,7 +98,7 @@ public class PlayerTests : GameTest
         Hold(62);
         Assert.Equal(240f, door.transform.localEulerAngles.y, 1);
 
-        PlacePlayer(doorPosition + new Vector3(-1.5f, 1, 0), 90);
+        PlacePlayer(DoorPosition + new Vector3(-1.5f, 1, 0), 90);
         Press(KeyCode.F);
         Hold(62);
         Assert.Equal(0f, Mathf.Repeat(door.transform.localEulerAngles.y + 180, 360) - 180, 1);
@@ -104,14 +111,9 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job13_SprintingIntoAClosedDoorBargesItOpenWithCameraShake()
     {
-        StartGame();
-        Vector3 doorPosition = Game.OverworldSpawn + new Vector3(-6, -1, 0);
-        GameObject door = Object.Instantiate(Game.DoorPrefab, doorPosition, Quaternion.identity);
-        PlacePlayer(doorPosition + new Vector3(3, 1, 4), 270);
+        GameObject door = StartBesideADoor(new Vector3(3, 1, 0), 270);
         Transform rig = Player.transform.Find("CameraRig");
         Vector3 rigStart = rig.localPosition;
-
-        Player.transform.position = doorPosition + new Vector3(3, 1, 0);
         for (int i = 0; i < 20 && !Arms.GetCurrentAnimatorStateInfo(0).IsName("DoorBarge"); i++) Engine.Tick(new[] { KeyCode.W, KeyCode.LeftShift });
         Assert.True(Arms.GetCurrentAnimatorStateInfo(0).IsName("DoorBarge"));
         Hold(3);
@@ -127,11 +129,7 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job13_WalkingIntoADoorDoesNotOpenIt()
     {
-        StartGame();
-        Vector3 doorPosition = Game.OverworldSpawn + new Vector3(-6, -1, 0);
-        GameObject door = Object.Instantiate(Game.DoorPrefab, doorPosition, Quaternion.identity);
-        PlacePlayer(doorPosition + new Vector3(3, 1, 4), 270);
-        Player.transform.position = doorPosition + new Vector3(3, 1, 0);
+        GameObject door = StartBesideADoor(new Vector3(3, 1, 0), 270);
         Hold(60, KeyCode.W);
         Assert.Equal(0f, door.transform.localEulerAngles.y, 1);
     }

@@ -43,7 +43,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public bool allowSceneActivation = true;
-        public float progress => isDone ? 1 : 0;
     }
 
     internal static class Coroutines

@@ -68,9 +68,6 @@ namespace UnityEngine
         public int layer;
 
         public Transform transform { get; }
-        public GameObject gameObject => this;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -105,11 +102,10 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             foreach (RequireComponent require in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-                    if (needed != null && GetComponent(needed) == null) AddComponent(needed);
+                if (GetComponent(require.m_Type0) == null) AddComponent(require.m_Type0);
 
             Component component = Engine.CreateComponent(this, type);
             Engine.ApplySerializationDefaults(component);
@@ -117,7 +113,7 @@ namespace UnityEngine
             return component;
         }
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (Component c in components)
                 if (!c.destroyed && type.IsInstanceOfType(c)) return c;
@@ -165,7 +161,6 @@ namespace UnityEngine
 
         public GameObject gameObject => go;
         public Transform transform => go.transform;
-        public string tag { get => go.tag; set => go.tag = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public bool CompareTag(string tagName) => go.CompareTag(tagName);

@@ -22,9 +22,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public Transform transform => collider.transform;
     }
 
     public class Collider : Behaviour
@@ -120,7 +117,7 @@ namespace UnityEngine
                 bool startsInside = enter == 0;
                 if (missed || startsInside || enter > nearest) continue;
                 nearest = enter;
-                hitInfo = new RaycastHit { collider = collider, distance = enter, point = ray.origin + ray.direction * enter };
+                hitInfo = new RaycastHit { collider = collider };
             }
             return hitInfo.collider != null;
         }

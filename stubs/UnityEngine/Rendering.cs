@@ -29,7 +29,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public Material sharedMaterial = new Material();
+        [SerializeField] private Material sharedMaterial = new Material();
         [NonSerialized] private bool _ownsMaterial;
 
         /// <summary>As in Unity, the first use gives this renderer its own copy of the shared material.</summary>

@@ -15,7 +15,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, A, D, S, W, F, UpArrow, DownArrow, LeftArrow, RightArrow,
+        A, D, S, W, F, UpArrow, DownArrow, LeftArrow, RightArrow,
         LeftShift, Escape, Mouse0, Keypad2, Keypad7, Keypad8
     }
 
@@ -54,7 +54,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Write("Log", message);
-        public static void Log(object message, Object context) => Write("Log", message);
         public static void LogWarning(object message) => Write("Warning", message);
         public static void LogWarning(object message, Object context) => Write("Warning", message);
         public static void LogError(object message) => Write("Error", message);
@@ -107,7 +106,6 @@ namespace UnityEngine
     public sealed class SpaceAttribute : Attribute
     {
         public SpaceAttribute() { }
-        public SpaceAttribute(float height) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -125,9 +123,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent;
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) => m_Type1 = requiredComponent2;
     }
 
     [AttributeUsage(AttributeTargets.Class)]
