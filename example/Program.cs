@@ -71,11 +71,13 @@ public static class Program
         }
     }
 
-    /// <summary>A top-down view of the loaded dungeon, north (+z) up: walls, openings and what stands in each cell.</summary>
+    /// <summary>A top-down view of the loaded dungeon, north (+z) up: walls, openings and what stands in each cell; and where the player is.</summary>
     private static string Map()
     {
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        string where = player ? $"player at {player.transform.position}, facing {player.transform.rotation.eulerAngles.y:F0} degrees; a cell is {Game.CellSize} units\n" : "";
         MazeCell[] cells = UnityEngine.Object.FindObjectsOfType<MazeCell>();
-        if (cells.Length == 0) return "No dungeon is loaded.\n";
+        if (cells.Length == 0) return "No dungeon is loaded.\n" + where;
         (int x, int z) CellOf(Vector3 position) => ((int)Math.Round(position.x / Game.CellSize), (int)Math.Round(position.z / Game.CellSize));
         int width = cells.Max(c => CellOf(c.transform.position).x) + 1, depth = cells.Max(c => CellOf(c.transform.position).z) + 1;
         char[,] view = new char[2 * depth + 1, 2 * width + 1];
@@ -107,7 +109,6 @@ public static class Program
         foreach (Renderer dead in UnityEngine.Object.FindObjectsOfType<Renderer>())
             if (dead.name.StartsWith("MobDead")) Mark(dead.transform.position, 'x');
         foreach (Mob_EntityClass mob in UnityEngine.Object.FindObjectsOfType<Mob_EntityClass>()) Mark(mob.transform.position, 'M');
-        GameObject player = GameObject.FindGameObjectWithTag("Player");
         if (player) Mark(player.transform.position, 'P');
 
         StringBuilder text = new StringBuilder();
@@ -116,8 +117,6 @@ public static class Program
             for (int column = 0; column <= 2 * width; column++) text.Append(view[row, column]);
             text.Append('\n');
         }
-        text.Append("P player  M mob  x dead mob  E exit  D door  C chest  $ item  . room\n");
-        if (player) text.Append($"player at {player.transform.position}, facing {player.transform.rotation.eulerAngles.y:F0} degrees; a cell is {Game.CellSize} units\n");
-        return text.ToString();
+        return text.Append("P player  M mob  x dead mob  E exit  D door  C chest  $ item  . room\n").Append(where).ToString();
     }
 }
