@@ -91,7 +91,7 @@ namespace UnityEngine
             WaitForSecondsRealtime => Time.realtime >= coroutine.resumeAt,
             WaitUntil until => until.predicate(),
             AsyncOperation operation => operation.isDone,
-            Coroutine child => child.done && !child.waiters.Contains(coroutine),
+            Coroutine child => child.done,
             WaitForEndOfFrame => false,
             _ => true,
         };
