@@ -104,7 +104,7 @@ public static class Program
         foreach (ItemClass item in UnityEngine.Object.FindObjectsOfType<ItemClass>())
             if (item.ItemName != "Banner") Mark(item.transform.position, '$');
         foreach (CanLoot chest in UnityEngine.Object.FindObjectsOfType<CanLoot>()) Mark(chest.transform.position, 'C');
-        foreach (DungeonDoor_Open door in UnityEngine.Object.FindObjectsOfType<DungeonDoor_Open>()) Mark(door.transform.position, 'D');
+        foreach (DungeonDoor_Open door in UnityEngine.Object.FindObjectsOfType<DungeonDoor_Open>()) Mark(door.transform.parent.position, 'D');
         foreach (DungeonExitInteraction exit in UnityEngine.Object.FindObjectsOfType<DungeonExitInteraction>()) Mark(exit.transform.position, 'E');
         foreach (Renderer dead in UnityEngine.Object.FindObjectsOfType<Renderer>())
             if (dead.name.StartsWith("MobDead")) Mark(dead.transform.position, 'x');

@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics: axis-aligned box colliders, a CharacterController that stands on what is below it,
-// ray casts and sphere overlaps. No rigid bodies and no other collision.
+// ray casts and sphere overlaps. No rigid bodies and no other collision. Ray casts leave trigger colliders out, as with
+// the project's physics setting "Queries Hit Triggers" off.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,11 +37,14 @@ namespace UnityEngine
         public Vector3 center;
         public Vector3 size = Vector3.one;
 
+        /// <summary>The axis-aligned box around the turned box.</summary>
         internal override (Vector3 min, Vector3 max) Bounds()
         {
             Vector3 middle = transform.TransformPoint(center);
-            Vector3 scale = transform.lossyScale;
-            Vector3 half = new Vector3(Math.Abs(size.x * scale.x), Math.Abs(size.y * scale.y), Math.Abs(size.z * scale.z)) / 2;
+            Quaternion rotation = transform.rotation;
+            Vector3 half = Vector3.Scale(transform.lossyScale, size) / 2;
+            Vector3 Extent(Vector3 axis) { Vector3 v = rotation * axis; return new Vector3(Math.Abs(v.x), Math.Abs(v.y), Math.Abs(v.z)); }
+            half = Extent(new Vector3(half.x, 0, 0)) + Extent(new Vector3(0, half.y, 0)) + Extent(new Vector3(0, 0, half.z));
             return (middle - half, middle + half);
         }
     }
@@ -90,12 +94,13 @@ namespace UnityEngine
         internal static bool Overlaps((Vector3 min, Vector3 max) a, (Vector3 min, Vector3 max) b) =>
             a.min.x < b.max.x && a.max.x > b.min.x && a.min.y < b.max.y && a.max.y > b.min.y && a.min.z < b.max.z && a.max.z > b.min.z;
 
-        /// <summary>The nearest collider along the ray, triggers included, leaving out any the ray starts inside.</summary>
+        /// <summary>The nearest solid collider along the ray, leaving out any the ray starts inside: triggers are left out,
+        /// as with the project's physics setting "Queries Hit Triggers" off.</summary>
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
             float nearest = maxDistance;
-            foreach (Collider collider in LiveColliders())
+            foreach (Collider collider in LiveColliders().Where(c => !c.isTrigger))
             {
                 (Vector3 min, Vector3 max) = collider.Bounds();
                 float enter = 0, exit = float.MaxValue;
