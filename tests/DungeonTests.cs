@@ -124,7 +124,7 @@ public class DungeonTests : GameTest
             foreach ((int x, int z) in doors)
             {
                 MazeCell door = grid[x, z];
-                Assert.Contains(UnityEngine.Object.FindObjectsOfType<DungeonDoor_Open>(), d => CellOf(d.transform.position) == (x, z));
+                Assert.Contains(UnityEngine.Object.FindObjectsOfType<DungeonDoor_Open>(), d => CellOf(d.transform.parent.position) == (x, z));
                 (int dx, int dz, string wall, string facing) = Sides[door.DoorDirection switch
                 {
                     CellRoomEdge.right => 0, CellRoomEdge.left => 1, CellRoomEdge.top => 2, _ => 3,

@@ -76,4 +76,15 @@ public abstract class GameTest
         Game.Set(Player.GetComponent<FirstPersonPlayerMovement>(), "_currentYRotation", yaw);
         Engine.Tick();
     }
+
+    /// <summary>Places the player at a point and turns the body and camera so that the eye looks at the target.</summary>
+    protected static void PlacePlayerLookingAt(Vector3 position, Vector3 target)
+    {
+        PlacePlayer(position);
+        Vector3 look = target - Player.transform.Find("CameraRig/Camera").position;
+        float pitch = MathF.Atan2(-look.y, new Vector3(look.x, 0, look.z).magnitude) * Mathf.Rad2Deg;
+        FirstPersonPlayerMovement movement = Player.GetComponent<FirstPersonPlayerMovement>();
+        Game.Set(Game.Set(movement, "_xRotation", pitch), "_currentXRotation", pitch);
+        PlacePlayer(position, MathF.Atan2(look.x, look.z) * Mathf.Rad2Deg);
+    }
 }

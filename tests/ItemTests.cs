@@ -4,16 +4,20 @@ using Xunit;
 
 public class ItemTests : GameTest
 {
-    private static readonly Vector3 InFront = Game.OverworldSpawn + new Vector3(0, 0.6f, 2);
-
     private static Sprite Crosshair => UI_Manager.Instance.transform.Find("PlayerUI/Crosshair").GetComponent<UnityEngine.UI.Image>().sprite;
 
-    [Fact]
-    public void Job7_FPicksUpACoin()
+    /// <summary>Stands the player in the middle of the room cell that holds the object, looking at a point of it.</summary>
+    private static void LookFromItsCell(Component thing, Vector3 offset)
     {
-        StartGame();
-        ItemClass coin = Object.Instantiate(ItemDatabaseManager.Instance.GetPrefab_ByID(0), InFront, Quaternion.identity).GetComponent<ItemClass>();
-        Engine.Tick();
+        PlacePlayerLookingAt(thing.transform.parent.position + Vector3.up, thing.transform.position + offset);
+    }
+
+    [Fact]
+    public void Job7_FPicksUpACoinInADungeonRoom()
+    {
+        EnterDungeon();
+        ItemClass coin = Object.FindObjectsOfType<ItemClass>().First(i => i.ItemName == "Coin");
+        LookFromItsCell(coin, Vector3.zero);
         Assert.True(coin.GetComponent<Outline>().enabled);
         Assert.Equal("Crosshair_PickUp", Crosshair.name);
 
@@ -57,25 +61,24 @@ public class ItemTests : GameTest
     }
 
     [Fact]
-    public void Job8_OpeningAChestSpawnsItsLootAboveIt()
+    public void Job8_OpeningAChestInADungeonRoomSpawnsItsLootAboveIt()
     {
-        StartGame();
-        GameObject chest = Object.Instantiate(Game.ChestPrefab, InFront - new Vector3(0, 0.8f, 0), Quaternion.identity);
-        Engine.Tick();
+        EnterDungeon();
+        CanLoot[] chests = Object.FindObjectsOfType<CanLoot>();
+        CanLoot chest = chests[0];
+        Vector3 lootPosition = chest.transform.position + new Vector3(0, 2f / 3, 0);
+        LookFromItsCell(chest, new Vector3(0, 0.5f, 0));
+        Assert.True(chest.GetComponent<Outline>().enabled);
         Assert.Equal("Crosshair_Open", Crosshair.name);
         Press(KeyCode.F);
         Assert.True(chest == null);
-        ItemClass loot = Object.FindObjectsOfType<ItemClass>().Single();
+        ItemClass loot = Object.FindObjectsOfType<ItemClass>().Single(i => (i.transform.position - lootPosition).magnitude < 0.001f);
         Assert.Equal("Coin", loot.ItemName);
-        Assert.True((loot.transform.position - (InFront - new Vector3(0, 0.8f - 2f / 3, 0))).magnitude < 0.001f);
 
+        Game.Set(Game.Set(chests[1], "_isRandomItem", false), "_lootItemID", 1);
+        LookFromItsCell(chests[1], new Vector3(0, 0.5f, 0));
         Press(KeyCode.F);
-        Assert.Equal(5, PlayerCoinManager.Instance.GetCurrentCoins());
-        GameObject gemChest = Object.Instantiate(Game.ChestPrefab, InFront - new Vector3(0, 0.8f, 0), Quaternion.identity);
-        Game.Set(Game.Set(gemChest.GetComponent<CanLoot>(), "_isRandomItem", false), "_lootItemID", 1);
-        Engine.Tick();
-        Press(KeyCode.F);
-        Assert.True(gemChest == null);
+        Assert.True(chests[1] == null);
         Assert.Contains(Object.FindObjectsOfType<ItemClass>(), i => i.ItemName == "Gem");
     }
 

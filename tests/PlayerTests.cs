@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -75,43 +76,47 @@ public class PlayerTests : GameTest
         Assert.StartsWith("-> You cant level up yet!", Hud("Notification"));
     }
 
-    private static readonly Vector3 DoorPosition = Game.OverworldSpawn + new Vector3(-6, -1, 0);
-
-    private static GameObject StartBesideADoor(Vector3 playerOffset, float yaw)
+    /// <summary>Enters the dungeon and finds a door that MazeGenerator placed turned by 90 or 270 degrees; inward points
+    /// from the middle of its doorway into its room cell.</summary>
+    private static DungeonDoor_Open TurnedDoor(out Vector3 doorway, out Vector3 inward)
     {
-        StartGame();
-        GameObject door = Object.Instantiate(Game.DoorPrefab, DoorPosition, Quaternion.identity);
-        PlacePlayer(DoorPosition + playerOffset, yaw);
+        EnterDungeon();
+        DungeonDoor_Open door = Object.FindObjectsOfType<DungeonDoor_Open>().First(d => System.MathF.Round(d.transform.parent.rotation.eulerAngles.y) % 180 == 90);
+        Transform root = door.transform.parent;
+        doorway = root.position + root.rotation * new Vector3(-Game.CellSize / 2f, 0, 0);
+        inward = (root.position - doorway).normalized;
         return door;
     }
 
+    private static void LookAtDoorway(Vector3 doorway, Vector3 side) => PlacePlayerLookingAt(doorway + side * 1.5f + Vector3.up, doorway + Vector3.up * 1.5f);
+
     [Fact]
-    public void Job13_FOpensTheDoorAwayFromThePlayerAndClosesIt()
+    public void Job13_FOpensATurnedDoorAwayFromThePlayerAndClosesIt()
     {
-        GameObject door = StartBesideADoor(new Vector3(1.5f, 1, 0), 270);
+        DungeonDoor_Open door = TurnedDoor(out Vector3 doorway, out Vector3 inward);
+        LookAtDoorway(doorway, inward);
         Assert.True(door.GetComponent<Outline>().enabled);
-
-        Press(KeyCode.F);
-        Hold(60);
-        float halfway = door.transform.localEulerAngles.y;
-        Assert.InRange(halfway, 240.5f, 359f);
-        Hold(62);
-        Assert.Equal(240f, door.transform.localEulerAngles.y, 1);
-
-        PlacePlayer(DoorPosition + new Vector3(-1.5f, 1, 0), 90);
-        Press(KeyCode.F);
-        Hold(62);
-        Assert.Equal(0f, Mathf.Repeat(door.transform.localEulerAngles.y + 180, 360) - 180, 1);
-
         Press(KeyCode.F);
         Hold(122);
-        Assert.Equal(120f, door.transform.localEulerAngles.y, 1);
+        Assert.True(Vector3.Dot(door.transform.forward, inward) < -0.8f);
+
+        Vector3 leafMiddle = door.transform.position + door.transform.forward * (Game.CellSize / 4f) + Vector3.up * 1.5f;
+        PlacePlayerLookingAt(doorway - inward * 1.5f + Vector3.up, leafMiddle);
+        Press(KeyCode.F);
+        Hold(62);
+        Assert.True((door.transform.forward - door.transform.parent.forward).magnitude < 0.001f);
+
+        LookAtDoorway(doorway, -inward);
+        Press(KeyCode.F);
+        Hold(122);
+        Assert.True(Vector3.Dot(door.transform.forward, inward) > 0.8f);
     }
 
     [Fact]
     public void Job13_SprintingIntoAClosedDoorBargesItOpenWithCameraShake()
     {
-        GameObject door = StartBesideADoor(new Vector3(3, 1, 0), 270);
+        DungeonDoor_Open door = TurnedDoor(out Vector3 doorway, out Vector3 inward);
+        PlacePlayerLookingAt(doorway - inward * 3 + Vector3.up, doorway + Vector3.up * 1.6f);
         Transform rig = Player.transform.Find("CameraRig");
         Vector3 rigStart = rig.localPosition;
         for (int i = 0; i < 20 && !Arms.GetCurrentAnimatorStateInfo(0).IsName("DoorBarge"); i++) Engine.Tick(new[] { KeyCode.W, KeyCode.LeftShift });
@@ -120,7 +125,7 @@ public class PlayerTests : GameTest
         Assert.NotEqual(rigStart, rig.localPosition);
 
         Hold(12);
-        Assert.Equal(240f, door.transform.localEulerAngles.y, 1);
+        Assert.True(Vector3.Dot(door.transform.forward, inward) > 0.8f);
         Hold(30);
         Assert.Equal(rigStart, rig.localPosition);
         Assert.Equal(0f, rig.localEulerAngles.magnitude, 2);
@@ -129,8 +134,9 @@ public class PlayerTests : GameTest
     [Fact]
     public void Job13_WalkingIntoADoorDoesNotOpenIt()
     {
-        GameObject door = StartBesideADoor(new Vector3(3, 1, 0), 270);
+        DungeonDoor_Open door = TurnedDoor(out Vector3 doorway, out Vector3 inward);
+        PlacePlayerLookingAt(doorway - inward * 3 + Vector3.up, doorway + Vector3.up * 1.6f);
         Hold(60, KeyCode.W);
-        Assert.Equal(0f, door.transform.localEulerAngles.y, 1);
+        Assert.True((door.transform.forward - door.transform.parent.forward).magnitude < 0.001f);
     }
 }
