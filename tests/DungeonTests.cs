@@ -145,7 +145,8 @@ public class DungeonTests : GameTest
     [Fact]
     public void Job16_ExitsMobsAndThePlayerArePlacedByTheRules()
     {
-        MazeGenerator generator = EnterDungeon();
+        // Seed 13 has mobs near the spawn, which are cleared before they can wake.
+        MazeGenerator generator = EnterDungeon(seed: 13);
         MazeCell[,] grid = Get<MazeCell[,]>(generator, "_mazeGrid");
 
         DungeonExitInteraction[] exits = UnityEngine.Object.FindObjectsOfType<DungeonExitInteraction>();
@@ -177,6 +178,8 @@ public class DungeonTests : GameTest
             Assert.True(new Vector3(mob.transform.position.x - spawn.x, 0, mob.transform.position.z - spawn.z).magnitude > safeRadius);
             Assert.NotNull(Get<NavMeshAgent>(mob, "_mobNavAgent"));
         }
+        Hold(5);
+        Assert.Equal("", Errors);
     }
 
     [Fact]

@@ -1381,8 +1381,8 @@ public class MazeGenerator : MonoBehaviour
         {
             _maze_Mobs.Remove(mob);
             Destroy(mob);
-            yield return null;
         }
+        yield return null;
 
         if (_maze_Generation_Flags_DebugOn)
         {
