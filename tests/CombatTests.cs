@@ -44,9 +44,9 @@ public class CombatTests : GameTest
     }
 
     [Fact]
-    public void Job21_PlayerHealthStaysWithinZeroAndTheMaximum()
+    public void Job21_HealthStaysWithinTheMaximumAndAtZeroThePlayerDiesBackToTheOverworld()
     {
-        StartGame();
+        EnterDungeon();
         PlayerScr_HealthController health = Player.GetComponent<PlayerScr_HealthController>();
         Assert.Equal(100f, Health(health));
         health.ChangeHealth(30);
@@ -54,8 +54,15 @@ public class CombatTests : GameTest
         health.ChangeHealth(20, false);
         health.ChangeHealth(20, false);
         Assert.Equal(100f, Health(health));
-        health.ChangeHealth(250);
-        Assert.Equal(0f, Health(health));
+
+        health.ChangeHealth(85);
+        PlacePlayer(FirstMob().transform.position + new Vector3(0, 1, 1.5f), 180);
+        Hold(130);
+        Assert.False(SceneManager_Scr.Instance.IsSceneLoaded("DungeonGenV2"));
+        Assert.True(SceneManager_Scr.Instance.IsSceneLoaded("Overworld"));
+        Assert.Equal(Game.OverworldSpawn, Player.transform.position);
+        Assert.Equal(100f, Health(health));
+        Assert.Equal("", Errors);
     }
 
     [Fact]

@@ -21,17 +21,17 @@ public abstract class GameTest
     protected string Errors => string.Join("\n", Array.FindAll(Output.ToString().Split('\n'), l => l.StartsWith("[Error]")));
 
     /// <summary>Starts the game as the example does and lets the player and overworld load.</summary>
-    protected static void StartGame(bool developerTools = false)
+    protected static void StartGame(bool developerTools = false, int seed = 0)
     {
         Game.DeveloperTools = developerTools;
-        Game.Start();
+        Game.Start(seed);
         Engine.Run(190);
     }
 
     /// <summary>Starts the game, walks back into the dungeon teleport and waits for the generation to end.</summary>
-    protected static MazeGenerator EnterDungeon(Action eachFrame = null)
+    protected static MazeGenerator EnterDungeon(Action eachFrame = null, int seed = 0)
     {
-        StartGame();
+        StartGame(seed: seed);
         Hold(50, KeyCode.S);
         for (int i = 0; i < 5000 && !(Find<MazeGenerator>() && !Game.LoadingScreen.activeSelf); i++)
         {

@@ -50,5 +50,7 @@ public class PlayerScr_HealthController : MonoBehaviour, IHasHealth
 
     public void IsDead()
     {
+        SceneManager_Scr.Instance.ReturnPlayerToOverworld();
+        Resethealth();
     }
 }
