@@ -1,5 +1,6 @@
 // Starts the game on the stand-in engine and runs one frame per input line (see README.md): the KeyCode names held
-// during that frame and optionally mouse=DX,DY; "wait N" runs N frames with nothing held; "map" prints the dungeon.
+// during that frame and optionally mouse=DX,DY; "wait N" runs N frames with nothing held; "map" prints the dungeon;
+// "quit" clicks the pause menu's Quit button.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +26,11 @@ public static class Program
             if (words.Length == 1 && words[0] == "map")
             {
                 Console.Write(Map());
+                continue;
+            }
+            if (words.Length == 1 && words[0] == "quit")
+            {
+                if (Game.PauseScreen.enabled) UI_Manager.Instance.ExitGame();
                 continue;
             }
             if (words.Length == 2 && words[0] == "wait" && int.TryParse(words[1], out int frames))
