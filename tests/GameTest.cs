@@ -80,8 +80,7 @@ public abstract class GameTest
     /// <summary>Places the player at a point and turns the body and camera so that the eye looks at the target.</summary>
     protected static void PlacePlayerLookingAt(Vector3 position, Vector3 target)
     {
-        PlacePlayer(position);
-        Vector3 look = target - Player.transform.Find("CameraRig/Camera").position;
+        Vector3 look = target - (position + Player.transform.Find("CameraRig/Camera").position - Player.transform.position);
         float pitch = MathF.Atan2(-look.y, new Vector3(look.x, 0, look.z).magnitude) * Mathf.Rad2Deg;
         FirstPersonPlayerMovement movement = Player.GetComponent<FirstPersonPlayerMovement>();
         Game.Set(Game.Set(movement, "_xRotation", pitch), "_currentXRotation", pitch);

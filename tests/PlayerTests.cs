@@ -88,13 +88,15 @@ public class PlayerTests : GameTest
         return door;
     }
 
-    private static void LookAtDoorway(Vector3 doorway, Vector3 side) => PlacePlayerLookingAt(doorway + side * 1.5f + Vector3.up, doorway + Vector3.up * 1.5f);
+    private static void LookAtDoorway(Vector3 doorway, Vector3 from) => PlacePlayerLookingAt(doorway + from + Vector3.up, doorway + Vector3.up * 1.5f);
+
+    private static bool Closed(DungeonDoor_Open door) => (door.transform.forward - door.transform.parent.forward).magnitude < 0.001f;
 
     [Fact]
     public void Job13_FOpensATurnedDoorAwayFromThePlayerAndClosesIt()
     {
         DungeonDoor_Open door = TurnedDoor(out Vector3 doorway, out Vector3 inward);
-        LookAtDoorway(doorway, inward);
+        LookAtDoorway(doorway, inward * 1.5f);
         Assert.True(door.GetComponent<Outline>().enabled);
         Press(KeyCode.F);
         Hold(122);
@@ -104,9 +106,9 @@ public class PlayerTests : GameTest
         PlacePlayerLookingAt(doorway - inward * 1.5f + Vector3.up, leafMiddle);
         Press(KeyCode.F);
         Hold(62);
-        Assert.True((door.transform.forward - door.transform.parent.forward).magnitude < 0.001f);
+        Assert.True(Closed(door));
 
-        LookAtDoorway(doorway, -inward);
+        LookAtDoorway(doorway, -inward * 1.5f);
         Press(KeyCode.F);
         Hold(122);
         Assert.True(Vector3.Dot(door.transform.forward, inward) > 0.8f);
@@ -116,7 +118,7 @@ public class PlayerTests : GameTest
     public void Job13_SprintingIntoAClosedDoorBargesItOpenWithCameraShake()
     {
         DungeonDoor_Open door = TurnedDoor(out Vector3 doorway, out Vector3 inward);
-        PlacePlayerLookingAt(doorway - inward * 3 + Vector3.up, doorway + Vector3.up * 1.6f);
+        LookAtDoorway(doorway, -inward * 3);
         Transform rig = Player.transform.Find("CameraRig");
         Vector3 rigStart = rig.localPosition;
         for (int i = 0; i < 20 && !Arms.GetCurrentAnimatorStateInfo(0).IsName("DoorBarge"); i++) Engine.Tick(new[] { KeyCode.W, KeyCode.LeftShift });
@@ -135,8 +137,8 @@ public class PlayerTests : GameTest
     public void Job13_WalkingIntoADoorDoesNotOpenIt()
     {
         DungeonDoor_Open door = TurnedDoor(out Vector3 doorway, out Vector3 inward);
-        PlacePlayerLookingAt(doorway - inward * 3 + Vector3.up, doorway + Vector3.up * 1.6f);
+        LookAtDoorway(doorway, -inward * 3);
         Hold(60, KeyCode.W);
-        Assert.True((door.transform.forward - door.transform.parent.forward).magnitude < 0.001f);
+        Assert.True(Closed(door));
     }
 }
