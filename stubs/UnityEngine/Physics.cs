@@ -1,6 +1,6 @@
-// Stand-in for Unity's physics: box colliders (as the axis-aligned box around them), a CharacterController that stands on what is below it,
-// ray casts and sphere overlaps. No rigid bodies and no other collision. Ray casts leave trigger colliders out, as with
-// the project's physics setting "Queries Hit Triggers" off.
+// Stand-in for Unity's physics: box colliders (as the axis-aligned box around them), a CharacterController that
+// stands on what is below it, ray casts and sphere overlaps. No rigid bodies and no other collision. Ray casts leave
+// trigger colliders out, as with the project's physics setting "Queries Hit Triggers" off.
 using System;
 using System.Collections.Generic;
 using System.Linq;
