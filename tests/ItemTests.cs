@@ -80,6 +80,7 @@ public class ItemTests : GameTest
         Press(KeyCode.F);
         Assert.True(chests[1] == null);
         Assert.Contains(Object.FindObjectsOfType<ItemClass>(), i => i.ItemName == "Gem");
+        Assert.Equal("", Errors);
     }
 
     [Fact]

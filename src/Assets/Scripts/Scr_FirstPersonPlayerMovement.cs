@@ -148,7 +148,6 @@ public class FirstPersonPlayerMovement : MonoBehaviour
 
         // Apply movement and gravity
         Vector3 move = transform.right * horizontal + transform.forward * vertical;
-        _controller.Move(move * _finalSpeed * Time.deltaTime);
 
         // Apply gravity to simulate falling
         if (_controller.isGrounded && _velocity.y < 0)
@@ -156,6 +155,7 @@ public class FirstPersonPlayerMovement : MonoBehaviour
             _velocity.y = -2f; // Small downward force to keep the player grounded
         }
 
+        _controller.Move(move * _finalSpeed * Time.deltaTime);
         _velocity.y += _gravity * Time.deltaTime;
         _controller.Move(_velocity * Time.deltaTime);
     }

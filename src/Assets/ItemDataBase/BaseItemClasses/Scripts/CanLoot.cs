@@ -32,7 +32,7 @@ public class CanLoot : MonoBehaviour, IInteractable
 
         if (_outlineData == null)
         {
-            _outlineData = Resources.Load<OutlineData>("/OutlineData/Default_Interactable_Data");
+            _outlineData = Resources.Load<OutlineData>("OutlineData/Default_Interactable_Data");
         }
 
         _outlineData.SetOutlineValues(_outlineComponent, gameObject);
