@@ -200,6 +200,8 @@ public class DungeonTests : GameTest
         Assert.Equal("Current Phase: Loading Overworld", PhaseText);
         Assert.Single(Output.ToString().Split('\n'), line => line == "[Log] Exit pressed");
 
+        for (int i = 0; i < 3 && Player.transform.position != Game.OverworldSpawn; i++) Engine.Tick();
+        Assert.Equal(180f, Player.transform.rotation.eulerAngles.y, 1);
         Hold(3);
         Assert.False(Game.LoadingScreen.activeSelf);
         Assert.False(SceneManager_Scr.Instance.IsSceneLoaded("DungeonGenV2"));
@@ -231,6 +233,16 @@ public class DungeonTests : GameTest
         Assert.InRange(RenderSettings.fogEndDistance, roomFog + 1, 299);
         Hold(152);
         Assert.Equal(300f, RenderSettings.fogEndDistance);
+
+        // Walking on from one room into another while the first room's fog is still going out.
+        OnRoomEntered next = UnityEngine.Object.FindObjectsOfType<OnRoomEntered>().Last();
+        Player.transform.position = new Vector3(room.transform.position.x, 1, room.transform.position.z);
+        Hold(160);
+        Player.transform.position = corridor.transform.position + Vector3.up;
+        Hold(60);
+        Player.transform.position = new Vector3(next.transform.position.x, 1, next.transform.position.z);
+        Hold(400);
+        Assert.Equal(Get<int>(next, "_roomWidth") * Get<int>(next, "_roomDepth") + 2, RenderSettings.fogEndDistance);
     }
 
     [Fact]

@@ -32,9 +32,16 @@ public class ManagerTests : GameTest
     }
 
     [Fact]
-    public void Job1_AnInvalidSceneNameIsReported()
+    public void Job1_TheMainMenuSceneLoadsByNameAndAnInvalidNameIsReported()
     {
         StartGame();
+        Engine.RegisterScene("MainMenu_UI_Scene", () => new GameObject("MainMenu"));
+        SceneManager_Scr.Instance.WaitWhileLoad(SceneName.MainMenu_UI, LoadSceneMode.Additive);
+        Engine.Run(190);
+        Assert.True(SceneManager_Scr.Instance.IsSceneLoaded("MainMenu_UI_Scene"));
+        Assert.False(Game.LoadingScreen.activeSelf);
+        Assert.Equal("", Errors);
+
         Assert.Null(SceneManager_Scr.Instance.ReturnSceneName((SceneName)42));
         Assert.Contains("[Error] Invalid SceneName Given TO Scene Manager", Output.ToString());
     }

@@ -194,9 +194,10 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Coroutines.Start(this, routine);
 
+        /// <summary>Stops the coroutine if this behaviour started it; one started by another behaviour goes on.</summary>
         public void StopCoroutine(Coroutine routine)
         {
-            if (routine != null) routine.done = true;
+            if (routine != null && routine.owner == this) routine.done = true;
         }
 
         public void StopAllCoroutines() => Coroutines.StopAll(this);

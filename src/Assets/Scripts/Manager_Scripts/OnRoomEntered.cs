@@ -5,6 +5,7 @@ public class OnRoomEntered : MonoBehaviour
 {
     private float _fogChangeSpeed = 6f;
     private static Coroutine _currentFogLerp;
+    private static OnRoomEntered _currentFogLerpRoom;
     private bool _exitTriggerArmed = false;
 
     private Collider thisRoomsCollider;
@@ -66,33 +67,35 @@ public class OnRoomEntered : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        _exitTriggerArmed = true;
-
         if (other.gameObject.tag == "Player")
         {
+            _exitTriggerArmed = true;
+
             if (_currentFogLerp != null)
             {
-                StopCoroutine(_currentFogLerp);
+                if (_currentFogLerpRoom != null) _currentFogLerpRoom.StopCoroutine(_currentFogLerp);
                 _currentFogLerp = null;
             }
+            _currentFogLerpRoom = this;
             _currentFogLerp = StartCoroutine(LerpFogEndDistance(_normalFogEndDistance, _thisRoomsFogEndDistance, _fogChangeSpeed / 2));
         }
     }
 
     private void OnTriggerExit(Collider other)
     {
-        if (!_exitTriggerArmed) { return; }
-
-        _exitTriggerArmed = false;
-
         if (other.gameObject.tag == "Player")
         {
+            if (!_exitTriggerArmed) { return; }
+
+            _exitTriggerArmed = false;
+
             if (_currentFogLerp != null)
             {
-                StopCoroutine(_currentFogLerp);
+                if (_currentFogLerpRoom != null) _currentFogLerpRoom.StopCoroutine(_currentFogLerp);
                 _currentFogLerp = null;
             }
 
+            _currentFogLerpRoom = this;
             _currentFogLerp = StartCoroutine(LerpFogEndDistance(_thisRoomsFogEndDistance, _normalFogEndDistance, _fogChangeSpeed));
         }
     }

@@ -235,6 +235,10 @@ public class SceneManager_Scr : MonoBehaviour
                 sceneName = _PlayerScene;
                 break;
 
+            case SceneName.MainMenu_UI:
+                sceneName = _MainMenuUI_Scene;
+                break;
+
             default:
                 Debug.LogError("Invalid SceneName Given TO Scene Manager");
                 sceneName = null;
@@ -341,7 +345,7 @@ public class SceneManager_Scr : MonoBehaviour
         _playerObj.transform.position = playerSpawn.transform.position;        
 
         //Fix the rotation, so its pointing the corrrect direction
-        _playerObj.transform.rotation.eulerAngles.Set(playerSpawn.transform.rotation.x, 180, playerSpawn.transform.rotation.z); //Closest Rotation is not fully developed.
+        _playerObj.transform.rotation = Quaternion.Euler(playerSpawn.transform.rotation.eulerAngles.x, 180, playerSpawn.transform.rotation.eulerAngles.z); //Closest Rotation is not fully developed.
 
         yield return null;
         SetLoadingScreen(false);
