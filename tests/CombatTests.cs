@@ -73,13 +73,18 @@ public class CombatTests : GameTest
         Assert.Equal(30f, Get<float>(mob, "_maximumHealth"));
         Assert.Equal((10f, 1f, 1f, 1f), (Get<float>(mob, "_attackDamage"), mob.AttackRange, Get<float>(mob, "_attackHeight"), Get<float>(mob, "_attackSphereCircumference")));
         Assert.NotNull(Agent(mob));
+        PlacePlayer(mob.transform.position + new Vector3(0, 1, 20), 180);
         Assert.False(Get<bool>(mob, "_entityIsEnabled"));
+        Assert.Equal("", Errors);
 
         PlacePlayer(mob.transform.position + new Vector3(0, 1, 6), 180);
         Assert.True(Get<bool>(mob, "_entityIsEnabled"));
         Assert.False(Agent(mob).isStopped);
         Assert.Equal(Player.transform.position, Agent(mob).destination);
         Assert.True(mob.ThisMobsAnimatior.GetBool("isMoving"));
+        Vector3 start = mob.transform.position;
+        Agent(mob).transform.position += Vector3.forward;
+        Assert.Equal(start + Vector3.forward, mob.transform.position);
 
         PlayerScr_HealthController health = Player.GetComponent<PlayerScr_HealthController>();
         PlacePlayer(mob.transform.position + new Vector3(0, 1, 1.5f), 180);
@@ -91,7 +96,7 @@ public class CombatTests : GameTest
         Hold(60);
         Assert.Equal(80f, Health(health));
 
-        PlacePlayer(mob.transform.position + new Vector3(0, 1, 12), 180);
+        PlacePlayer(mob.transform.position + new Vector3(0, 1, 20), 180);
         Assert.False(Get<bool>(mob, "_entityIsEnabled"));
     }
 
@@ -110,6 +115,8 @@ public class CombatTests : GameTest
         Assert.True(outline.enabled);
         Engine.Tick();
         Assert.True(mob.ThisMobsAnimatior.GetCurrentAnimatorStateInfo(0).IsName("TakeDamage"));
+        Assert.True(Agent(mob).isStopped);
+        Assert.False(mob.ThisMobsAnimatior.GetBool("isMoving"));
         Hold(31);
         Assert.False(outline.enabled);
         mob.ChangeHealth(10);

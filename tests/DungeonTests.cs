@@ -145,7 +145,7 @@ public class DungeonTests : GameTest
     [Fact]
     public void Job16_ExitsMobsAndThePlayerArePlacedByTheRules()
     {
-        // Seed 13 has mobs near the spawn, which are cleared before they can wake.
+        // Seed 13 has mobs near the spawn: those within the safe radius are cleared, the others wait for their NavMeshAgent.
         MazeGenerator generator = EnterDungeon(seed: 13);
         MazeCell[,] grid = Get<MazeCell[,]>(generator, "_mazeGrid");
 
@@ -252,14 +252,19 @@ public class DungeonTests : GameTest
         NavMeshSurface surface = Find<NavMeshSurface_Scr>().GetComponent<NavMeshSurface>();
         int requests = surface.requests.Count;
         Hold(150);
-        Assert.Equal(requests + 1, surface.requests.Count);
-        Assert.Equal("Update", surface.requests.Last());
+        Assert.Equal(new[] { "Add", "Update" }, surface.requests.Skip(requests));
 
         surface.BuildNavMesh();
         Player.GetComponent<CharacterController>().enabled = false;
+        Vector3 near = Player.transform.position;
         Player.transform.position = new Vector3(200, 1, 0);
         Hold(150);
         Assert.Equal("Remove", surface.requests.Last());
-        Assert.Null(surface.navMeshData);
+        Assert.False(surface.dataAdded);
+
+        Player.transform.position = near;
+        Hold(150);
+        Assert.True(surface.dataAdded);
+        Assert.Equal("Update", surface.requests.Last());
     }
 }

@@ -78,6 +78,7 @@ public class NavMeshSurface_Scr : MonoBehaviour
                 if (!_isUpdating)
                 {
                     _isUpdating = true;
+                    _surface.AddData();
                     yield return _surface.UpdateNavMesh(_surface.navMeshData);
                     _isUpdating = false;
                 }

@@ -108,7 +108,7 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
 
         if (_damageOutlineData == null)
         {
-            _damageOutlineData = Resources.Load<OutlineData>("/OutlineData/Default_Interactable_Data");
+            _damageOutlineData = Resources.Load<OutlineData>("OutlineData/Default_Interactable_Data");
         }
 
         _damageOutlineData.SetOutlineValues(_outlineComponent, gameObject);
@@ -129,7 +129,9 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
                 Debug.LogWarning("GameObject " + gameObject.name + " had no Nav Mesh Agent Holder,\nHolder empty has been created.");
             }
             _navMeshHolder = new GameObject("Nav_Mesh_Holder");
-            _navMeshHolder.transform.SetParent(transform, false);
+            _navMeshHolder.transform.SetParent(transform.parent, false);
+            _navMeshHolder.transform.position = transform.position;
+            transform.SetParent(_navMeshHolder.transform, true);
         }
         yield return new WaitUntil(() => _genNavMeshCompleted);
         _mobNavAgent = _navMeshHolder.AddComponent<NavMeshAgent>();
@@ -219,12 +221,17 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
         _playerDistance = Vector3.Distance(transform.position, _sceneLoader.GetPlayerPosition());
 
         CheckIfMobEnabled();
-        if (!_entityIsEnabled) { return; }
+        if (!_entityIsEnabled || _mobNavAgent == null) { return; }
         DamageSphereCast();
 
         if (_thisMobsState == MobState.ATTACKING)
         {
             CheckAnimationCompletion();
+            return;
+        }
+        if (_thisMobsState == MobState.TAKING_DAMAGE)
+        {
+            Mob_State();
             return;
         }
         CheckIfDetectPlayer();
