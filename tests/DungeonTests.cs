@@ -10,7 +10,8 @@ using Xunit;
 public class DungeonTests : GameTest
 {
     private const int Cell = Game.CellSize;
-    private static readonly CellType[] RoomTypes = { CellType.Room, CellType.RoomEmptyCell, CellType.Door };
+    // An exit placed after the rooms may open a room's edge cell.
+    private static readonly CellType[] RoomTypes = { CellType.Room, CellType.RoomEmptyCell, CellType.Door, CellType.MazeExit };
     private static readonly (int dx, int dz, string wall, string facing)[] Sides =
     {
         (1, 0, "RightWall", "LeftWall"), (-1, 0, "LeftWall", "RightWall"), (0, 1, "FrontWall", "BackWall"), (0, -1, "BackWall", "FrontWall"),
@@ -51,10 +52,17 @@ public class DungeonTests : GameTest
     public void Job16_TheMazeIsCompleteConnectedAndBuiltInPhases()
     {
         List<string> phases = new List<string>();
+        int? visited = null;
+        int mostVisitedInAFrame = 0;
         MazeGenerator generator = EnterDungeon(() =>
         {
             if (PhaseText.StartsWith("Current Phase: ") && phases.LastOrDefault() != PhaseText) phases.Add(PhaseText);
+            if (!PhaseText.EndsWith("Generating maze")) return;
+            int now = Get<MazeCell[,]>(Find<MazeGenerator>(), "_mazeGrid").Cast<MazeCell>().Count(cell => cell.IsVisited);
+            mostVisitedInAFrame = Math.Max(mostVisitedInAFrame, now - (visited ?? now));
+            visited = now;
         });
+        Assert.Equal(1, mostVisitedInAFrame);
         Assert.Equal(new[] { "Generating cells", "Placing roof and floor tiles", "Generating rooms", "Placing room trigger", "Generating maze",
             "Placing doors", "Setting up lights", "Generating objects in rooms", "Setting up banners", "Generating mobs", "Setting player spawn" },
             phases.Select(p => p.Substring("Current Phase: ".Length)));
@@ -138,7 +146,7 @@ public class DungeonTests : GameTest
                     roomThemes.Add(textureThemes[Array.IndexOf(textureNames, banner.GetComponent<Renderer>().material.mainTexture.name)]);
             Assert.True(roomThemes.Count <= 1, string.Join(",", roomThemes));
         }
-        Assert.All(themes.Keys, c => Assert.Contains(grid[c.Item1, c.Item2].ThisCellType, new[] { CellType.Room, CellType.RoomEmptyCell }));
+        Assert.All(themes.Keys, c => Assert.Contains(grid[c.Item1, c.Item2].ThisCellType, new[] { CellType.Room, CellType.RoomEmptyCell, CellType.MazeExit }));
         Assert.NotEmpty(themes);
     }
 

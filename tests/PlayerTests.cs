@@ -112,6 +112,7 @@ public class PlayerTests : GameTest
         Press(KeyCode.F);
         Hold(122);
         Assert.True(Vector3.Dot(door.transform.forward, inward) > 0.8f);
+        Assert.Equal("", Errors);
     }
 
     [Fact]

@@ -70,6 +70,8 @@ namespace DG.Tweening
             _tweens.RemoveAll(t => t.complete);
         }
 
+        internal static int Kill(UnityEngine.Object target) => _tweens.RemoveAll(t => ReferenceEquals(t.target, target));
+
         internal static void Clear() => _tweens.Clear();
     }
 
@@ -80,6 +82,9 @@ namespace DG.Tweening
             Quaternion start = target.localRotation, end = Quaternion.Euler(endValue);
             return DOTween.Add(target, duration, t => target.localRotation = t >= 1 ? end : Quaternion.Slerp(start, end, t));
         }
+
+        /// <summary>Kills the tweens running on the transform; it stays where they left it.</summary>
+        public static int DOKill(this Component target) => DOTween.Kill(target);
 
         /// <summary>Moves the transform by random offsets that fade out; it ends where it started.</summary>
         public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1, int vibrato = 10, float randomness = 90, bool fadeOut = true)

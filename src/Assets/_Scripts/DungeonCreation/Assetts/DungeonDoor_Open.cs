@@ -54,7 +54,7 @@ public class DungeonDoor_Open : MonoBehaviour, IInteractable
                 _outlineComponent = GetComponent<Outline>();
 
             if (_outlineData == null)
-                _outlineData = Resources.Load<OutlineData>("/OutlineData/Default_Interactable_Data");
+                _outlineData = Resources.Load<OutlineData>("OutlineData/Default_Interactable_Data");
             _outlineData.SetOutlineValues(_outlineComponent, this.gameObject);
         }
     }
@@ -137,6 +137,7 @@ public class DungeonDoor_Open : MonoBehaviour, IInteractable
     public void RotateDoor(float startYRotation, float endYRotation, float duration)
     {
         //starting rotation
+        transform.DOKill();
         transform.localRotation = Quaternion.Euler(0f, startYRotation, 0f);
         transform.DOLocalRotate(new Vector3(0, endYRotation, 0), duration).SetEase(Ease.InOutQuad);
     }

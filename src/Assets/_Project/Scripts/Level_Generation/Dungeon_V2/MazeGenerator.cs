@@ -458,6 +458,7 @@ public class MazeGenerator : MonoBehaviour
 
         while ((next = GetNextUnvisitedCell(currentCell)) != null)
         {
+            yield return null;
             yield return StartCoroutine(GenerateMaze(currentCell, next));
         }
 
@@ -806,7 +807,7 @@ public class MazeGenerator : MonoBehaviour
 
             if (UnityEngine.Random.Range(0, _doorChance) == 0)
             {
-                if (CanPlaceDoor(cell, doorCells))
+                if (CanPlaceDoor(cell, validDoorCells))
                 {
                     validDoorCells.Add(cell);
                 }
