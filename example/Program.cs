@@ -3,6 +3,7 @@
 // "quit" clicks the pause menu's Quit button.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using TMPro;
@@ -15,8 +16,13 @@ public static class Program
     public static void Main(string[] args)
     {
         Game.DeveloperTools = args.Contains("--dev");
-        int seedIndex = Array.IndexOf(args, "--seed");
-        Game.Start(seedIndex >= 0 ? int.Parse(args[seedIndex + 1]) : 0);
+        int seedIndex = Array.IndexOf(args, "--seed"), seed = 0;
+        if (seedIndex >= 0 && !(seedIndex + 1 < args.Length && int.TryParse(args[seedIndex + 1], out seed)))
+        {
+            Console.Error.WriteLine("--seed needs a whole number after it");
+            Environment.Exit(2);
+        }
+        Game.Start(seed);
         PrintScreen();
 
         string line;
@@ -45,8 +51,12 @@ public static class Program
                 if (word.StartsWith("mouse="))
                 {
                     string[] delta = word.Substring(6).Split(',');
-                    mouseX = float.Parse(delta[0]);
-                    mouseY = delta.Length > 1 ? float.Parse(delta[1]) : 0;
+                    if (!float.TryParse(delta[0], NumberStyles.Float, CultureInfo.InvariantCulture, out mouseX)
+                        || (delta.Length > 1 && !float.TryParse(delta[1], NumberStyles.Float, CultureInfo.InvariantCulture, out mouseY)))
+                    {
+                        Console.Error.WriteLine($"bad mouse value: {word}");
+                        mouseX = mouseY = 0;
+                    }
                 }
                 else if (Enum.TryParse(word, out KeyCode key)) held.Add(key);
                 else Console.Error.WriteLine($"unknown key: {word}");
