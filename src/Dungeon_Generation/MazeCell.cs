@@ -103,7 +103,7 @@ public class MazeCell : MonoBehaviour
         Destroy(_rightWall);
         Destroy(_frontWall);
         Destroy(_backWall);
-        if ((use_light_sconce))
+        if (use_light_sconce)
             Destroy(_lightSconce);
 
 

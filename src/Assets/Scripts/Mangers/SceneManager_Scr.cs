@@ -106,7 +106,7 @@ public class SceneManager_Scr : MonoBehaviour
         if (_loadingScreen == null)
         {
             Debug.LogError("Loading screen is not assigned! Assigning...");
-            _loadingScreen = GameObject.FindGameObjectWithTag("LoadingScreen") ?? null;
+            _loadingScreen = GameObject.FindGameObjectWithTag("LoadingScreen");
             if (_loadingScreen == null)
             {
                 Debug.LogError("Couldnot locate LoadingScreen Tag");
@@ -439,7 +439,7 @@ public class SceneManager_Scr : MonoBehaviour
     {
         if (_loadingScreen == null)
         {
-            _loadingScreen = GameObject.FindGameObjectWithTag("LoadingScreen") ?? null;
+            _loadingScreen = GameObject.FindGameObjectWithTag("LoadingScreen");
             if (_loadingScreen == null)
             {
                 Debug.LogError("Could not locate LoadingScreen with Tag");

@@ -15,7 +15,7 @@ public class DefaultItemDatabaseData : ScriptableObject
         {
             DefaultItemDatabase = new List<GameObject>();
 
-            DefaultItemDatabase.Add(Resources.Load<GameObject>("The Prefabs Path") ?? null);
+            DefaultItemDatabase.Add(Resources.Load<GameObject>("The Prefabs Path"));
 
             return DefaultItemDatabase.ToArray();
         }

@@ -550,7 +550,7 @@ public class MazeGenerator : MonoBehaviour
         int targetRoomCount = targetMazeSize / _roomSizeFactor;
 
         int failureCount = 0;
-        int attemptCount = 0; ;
+        int attemptCount = 0;
 
         int roomsPlaced = 0;
 
@@ -1225,7 +1225,7 @@ public class MazeGenerator : MonoBehaviour
             GameObject debug_DoorPosCube = GameObject.CreatePrimitive(PrimitiveType.Cube);
             debug_DoorPosCube.GetComponent<Renderer>().material.color = Color.red;
             debug_DoorPosCube.name = $"DebugCube-{cell.transform.position}";
-            debug_DoorPosCube.transform.transform.position = cell.transform.position;
+            debug_DoorPosCube.transform.position = cell.transform.position;
             debug_DoorPosCube.transform.localScale = new Vector3(1, 10, 1);
             debug_DoorPosCube.transform.SetParent(_mazeExitHolder.transform, true);
         }
