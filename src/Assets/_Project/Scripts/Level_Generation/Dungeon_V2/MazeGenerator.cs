@@ -334,8 +334,7 @@ public class MazeGenerator : MonoBehaviour
                 MazeCell newMazeCell = Instantiate(ObjectCurrentlyToBeSpawned, newCellPos, ObjectCurrentlyToBeSpawned.transform.rotation);
                 newMazeCell.SetCellType(CellType.Maze);
 
-                Transform CellHolderInHierarchy = newMazeCell.transform;
-                CellHolderInHierarchy.SetParent(_mazeHolder.transform, true);
+                newMazeCell.transform.SetParent(_mazeHolder.transform, true);
                 _mazeGrid[x, z] = newMazeCell;
 
                 if (x == 0 || x == _mazeWidth - 1 || z == 0 || z == _mazeDepth - 1)
@@ -781,9 +780,9 @@ public class MazeGenerator : MonoBehaviour
             _doorCountMin = 1;
         }
 
-        foreach (List<MazeCell> mazeCell in _RoomsEdgesArray)
+        foreach (List<MazeCell> roomEdges in _RoomsEdgesArray)
         {
-            yield return StartCoroutine(GenerateDoors(mazeCell));
+            yield return StartCoroutine(GenerateDoors(roomEdges));
         }
 
         yield return null;
@@ -1349,12 +1348,12 @@ public class MazeGenerator : MonoBehaviour
             float randomPositionInMazeX = UnityEngine.Random.Range(1.5f, ((_mazeWidth - 1) * _cellSize));
             float randomPositionInMazeZ = UnityEngine.Random.Range(1.5f, ((_mazeDepth - 1) * _cellSize));
 
-            CharacterController playerInternal = _player.GetComponent<CharacterController>();
-            bool wasActive = playerInternal.enabled;
+            CharacterController playerController = _player.GetComponent<CharacterController>();
+            bool wasActive = playerController.enabled;
 
-            playerInternal.enabled = false;
+            playerController.enabled = false;
             _player.transform.position = new(randomPositionInMazeX, 2, randomPositionInMazeZ);
-            playerInternal.enabled = wasActive;
+            playerController.enabled = wasActive;
 
             yield return StartCoroutine(ClearAreaOfMobs(randomPositionInMazeX, randomPositionInMazeZ, _player_SafeSpawn_Radius));
         }
