@@ -99,7 +99,6 @@ public class DungeonTeleport : MonoBehaviour, IInteractable
             return;
         }
 
-        // Usage in the DungeonTeleport class
         _sceneLoader.WaitWhileLoadThenUnload(SceneName.DungeonGenV2, SceneName.TheOverworld, LoadSceneMode.Additive);
     }
     #endregion
